@@ -48,7 +48,7 @@ namespace SleepPhonkMandrake
                     __instance.sfxScream.clips = new[] { ScreamClip };
                 }
 
-                if (__instance.source != null)
+                if (ScreamClip != null && __instance.source != null)
                 {
                     __instance.source.loop = true;
                 }

@@ -37,7 +37,8 @@ public class PluginTests
             Assert.Contains("sleepphonk.mp3 not found next to the plugin", Wake());
             File.WriteAllText(track, "");
             Assert.Contains("Could not load sleepphonk.mp3: ", Wake());
-            Assert.Null(Plugin.ScreamClip);
+            Scream();
+            Assert.False(source.loop);
         }
         finally
         {
